@@ -55,6 +55,7 @@ public class Ads : MonoBehaviour
         MobileAds.Initialize(_App_ID);
         Invoke("Initialize_Rewarded",0.5f);
         Invoke("Initialize_GP_Interstitial", 1.0f);
+        Invoke("Initialize_SE_Interstitial", 1.0f);
     }
 
     private void Initialize_Rewarded()

@@ -23,7 +23,7 @@ public class SIMainMenu : MonoBehaviour {
 		InitlizedWorldButton();
 		if(SIGameManager.Instance.mLevelStarted != 0)
         {
-			int levelCount = SIGameManager.Instance.mLevelStarted / 10;
+			int levelCount = (SIGameManager.Instance.mLevelStarted - 1) / 10;
 			WorldButtonPressed(levelCount + 1);
 			Ads.instance.ShowInterstitial_GP();
 		}
