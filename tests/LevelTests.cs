@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class LevelTests
@@ -12,5 +13,17 @@ public class LevelTests
         Assert.Equal((2, 2), (model.mWoodBlocks[0].mXPos, model.mWoodBlocks[0].mYPos));
         Assert.Equal((int)SIBlockType.SIBrickBlock, model.mGridArray[0, 4]);
         Assert.Equal(21, model.mBrickBlocks.Count);
+    }
+
+    [Fact]
+    public void EveryLevelHasOnePlayerAndAsManyEggsAsNests()
+    {
+        for (int level = 1; level <= 50; level++)
+        {
+            SILevelModel model = new SILevelModel(level);
+            Assert.Equal(1, model.mGridArray.Cast<int>().Count(cell => cell == (int)SIBlockType.SIPlayerBlock));
+            Assert.NotEmpty(model.mWoodBlocks);
+            Assert.Equal(model.mWoodBlocks.Count, model.mGoalBlocks.Count);
+        }
     }
 }
