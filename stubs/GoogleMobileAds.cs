@@ -85,11 +85,31 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    // What the stand-in's full-screen ads share: loaded from a load until the next show.
+    public abstract class FullScreenAd
+    {
+        protected string mAdUnitId;
+        protected bool mLoaded;
+
+        public bool IsLoaded()
+        {
+            return mLoaded;
+        }
+
+        // Plays a loaded ad through at once; one that isn't loaded is not played.
+        protected bool Play(string kind)
+        {
+            if (!mLoaded)
+                return false;
+            mLoaded = false;
+            Console.WriteLine("ad: " + kind + " " + mAdUnitId + " shown");
+            return true;
+        }
+    }
+
+    public class InterstitialAd : FullScreenAd
     {
         public event EventHandler<EventArgs> OnAdClosed;
-        string mAdUnitId;
-        bool mLoaded;
 
         public InterstitialAd(string adUnitId)
         {
@@ -101,22 +121,14 @@ namespace GoogleMobileAds.Api
             mLoaded = !string.IsNullOrEmpty(mAdUnitId);
         }
 
-        public bool IsLoaded()
-        {
-            return mLoaded;
-        }
-
         public void Show()
         {
-            if (!mLoaded)
-                return;
-            mLoaded = false;
-            Console.WriteLine("ad: interstitial " + mAdUnitId + " shown");
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            if (Play("interstitial"))
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : FullScreenAd
     {
         internal static RewardBasedVideoAd sInstance;
         public static RewardBasedVideoAd Instance => sInstance ??= new RewardBasedVideoAd();
@@ -129,8 +141,6 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdCompleted;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
-        string mAdUnitId;
-        bool mLoaded;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
@@ -142,17 +152,10 @@ namespace GoogleMobileAds.Api
                 OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "no ad unit id" });
         }
 
-        public bool IsLoaded()
-        {
-            return mLoaded;
-        }
-
         public void Show()
         {
-            if (!mLoaded)
+            if (!Play("rewarded video"))
                 return;
-            mLoaded = false;
-            Console.WriteLine("ad: rewarded video " + mAdUnitId + " shown");
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
             OnAdCompleted?.Invoke(this, EventArgs.Empty);

@@ -135,9 +135,7 @@ namespace UnityEngine
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localScale = transform.localScale;
             foreach (Component component in mComponents)
-            {
                 copy.Attach((Component)component.Clone());
-            }
             copy.transform.SetParent(parent);
             foreach (Transform child in transform)
                 child.gameObject.Copy(copy.transform);
@@ -182,7 +180,7 @@ namespace UnityEngine
     {
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Transform parent;
+        internal Transform parent;
         List<Transform> mChildren = new List<Transform>();
 
         public Transform Find(string name)
@@ -236,7 +234,6 @@ namespace UnityEngine
 
         internal void Wake()
         {
-            mStarted = false;
             sAwake.Add(this);
             Call("Awake");
         }
@@ -472,8 +469,8 @@ namespace UnityEngine
     // What Unity's player does for the game: for the host (example/) and the tests only.
     public static class EnginePlayer
     {
-        public const float frameTime = 1 / 60f;
-        public static float time { get; private set; }
+        const float frameTime = 1 / 60f;
+        internal static float time;
         public static bool quitRequested { get; internal set; }
         static Dictionary<string, Action> sScenes = new Dictionary<string, Action>();
         internal static string sActiveScene = "";
@@ -490,13 +487,12 @@ namespace UnityEngine
         }
 
         // A prefab: an object of the assets, in no scene, whose scripts wake only in its copies.
-        public static GameObject AddPrefab(string path, params Type[] components)
+        public static void AddPrefab(string path, params Type[] components)
         {
             GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), false);
             foreach (Type type in components)
                 prefab.Attach((Component)Activator.CreateInstance(type));
             AddAsset(path, prefab);
-            return prefab;
         }
 
         public static void PressKey(KeyCode key)
