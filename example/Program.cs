@@ -45,7 +45,7 @@ public static class Host
     public static string Do(string input)
     {
         string answer = null;
-        Button button = FindButton(GameObject.Find("Canvas").transform, "", input);
+        Button button = input == "esc" ? null : FindButton(GameObject.Find("Canvas").transform, "", input);
         if (input == "esc")
             EnginePlayer.PressKey(KeyCode.Escape);
         else if (button == null)
