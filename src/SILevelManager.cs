@@ -245,6 +245,14 @@ public class SILevelManager : MonoBehaviour {
 			if (!IsFreeBlock(_nextX + x, _nextY + y) || WoodBlockPresentAt(_nextX + x, _nextY + y))
 				return;
 
+			if (mMovingBlock != null)
+			{
+				mMovingBlock.transform.localPosition = mBlockTargetPosition;
+				MoveBlock();
+				if (mLevelComleted)
+					return;
+			}
+
 			mPLayersMoves.Push(1);
 
 			mMovingBlockName = _nextX + "," + _nextY;
@@ -329,6 +337,8 @@ public class SILevelManager : MonoBehaviour {
 			SIBlock _blockObj = GetWoodBlock(_nextX, _nextY);
 			if (_block != null && _blockObj != null)
 			{
+				if (_block == mMovingBlock)
+					mMovingBlock = null;
 				_block.transform.SetAsLastSibling();
 				_block.transform.localPosition = GetPositionForCordinate(mCurrentX, mCurrentY);
 				_block.name = mCurrentX + "," + mCurrentY;

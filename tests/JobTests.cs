@@ -126,6 +126,13 @@ public class JobTests
         Assert.True(Shows("move \"Step : 1\""));
         Assert.Equal(1, Count("sound: footstep"));
         Assert.Equal(1, Count("sound: move_block"));
+        PlayerPrefs.SetInt("2", 1);
+        Do("home", "Level3");
+        SILevelManager.Instance.UpBtnPressed();
+        SILevelManager.Instance.DownBtnPressed();
+        SILevelManager.Instance.RightBtnPressed();
+        EnginePlayer.RunFrames(60);
+        Assert.Equal(new[] { "#  $  #", "# .   #", "#   @$#" }, Board()[1..4]);
     }
 
     [Fact]
@@ -205,6 +212,11 @@ public class JobTests
         Do("undo", "undo");
         Assert.True(Shows("move \"Step : 0\""));
         Assert.DoesNotContain("undoMove_popuo", Host.Screen());
+        Do("restart");
+        SILevelManager.Instance.RightBtnPressed();
+        SILevelManager.Instance.UndoMove();
+        EnginePlayer.RunFrames(60);
+        Assert.Equal(start, Board());
     }
 
     [Fact]
