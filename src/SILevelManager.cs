@@ -446,9 +446,9 @@ public class SILevelManager : MonoBehaviour {
 		mParticle.Play();
 	}
 
-	void UpdateMoveCount(int x)
+	void UpdateMoveCount(int moves)
     {
-		mNoOfMoves = mNoOfMoves + x;
+		mNoOfMoves = mNoOfMoves + moves;
 		mCanvas.transform.Find("move").GetComponent<Text>().text = "Step : " + mNoOfMoves;
 		mCanvas.transform.Find("controller").Find("undo").gameObject.SetActive(mNoOfMoves > 0);
 		if (undoCount < 2)
@@ -474,9 +474,9 @@ public class SILevelManager : MonoBehaviour {
 		float worldWidth = mWidth * 64;
 		float worldHeight = mHeight * 64;
 
-		float canvasScaleFactor = worldWidth / safeCanvasWidth;
-		float canvasScaleFactor1 = worldHeight / safeCanvasHeight;
-		float maxFactor = canvasScaleFactor > canvasScaleFactor1 ? canvasScaleFactor : canvasScaleFactor1;
+		float widthScaleFactor = worldWidth / safeCanvasWidth;
+		float heightScaleFactor = worldHeight / safeCanvasHeight;
+		float maxFactor = widthScaleFactor > heightScaleFactor ? widthScaleFactor : heightScaleFactor;
 
 		level.transform.localScale = new Vector3(1.0f/maxFactor,1.0f/maxFactor,1.0f);
 	}

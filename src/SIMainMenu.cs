@@ -23,8 +23,8 @@ public class SIMainMenu : MonoBehaviour {
 		InitlizedWorldButton();
 		if(SIGameManager.Instance.mLevelStarted != 0)
         {
-			int levelCount = (SIGameManager.Instance.mLevelStarted - 1) / 10;
-			WorldButtonPressed(levelCount + 1);
+			int worldIndex = (SIGameManager.Instance.mLevelStarted - 1) / 10;
+			WorldButtonPressed(worldIndex + 1);
 			Ads.instance.ShowInterstitial_GP();
 		}
 	}
@@ -62,24 +62,24 @@ public class SIMainMenu : MonoBehaviour {
 		if (i < 2)
 			return;
 
-		string _w1 = "w" + i.ToString();
-		int _currentStatus = PlayerPrefs.GetInt(_w1, 0);
+		string _w = "w" + i.ToString();
+		int _currentStatus = PlayerPrefs.GetInt(_w, 0);
 
 		GameObject _canvas = GameObject.Find("Canvas");
 		Transform _container = _canvas.transform.Find("world_menu").Find("Container");
 
 		if (_currentStatus == 1)
         {
-			_container.Find(_w1).GetComponent<Button>().interactable = true;
-			_container.Find(_w1).GetComponent<Image>().sprite = Resources.Load<Sprite>("art_work/world");
-			_container.Find(_w1).Find("Text").gameObject.SetActive(true);
+			_container.Find(_w).GetComponent<Button>().interactable = true;
+			_container.Find(_w).GetComponent<Image>().sprite = Resources.Load<Sprite>("art_work/world");
+			_container.Find(_w).Find("Text").gameObject.SetActive(true);
 		}
 		else
         {
 			// Check Ad availablity for this button.!!!
-			_container.Find(_w1).GetComponent<Button>().interactable = adsAvailable;
-			_container.Find(_w1).GetComponent<Image>().sprite = Resources.Load<Sprite>("art_work/world_lock");
-			_container.Find(_w1).Find("Text").gameObject.SetActive(false);
+			_container.Find(_w).GetComponent<Button>().interactable = adsAvailable;
+			_container.Find(_w).GetComponent<Image>().sprite = Resources.Load<Sprite>("art_work/world_lock");
+			_container.Find(_w).Find("Text").gameObject.SetActive(false);
 		}
 	}
 
