@@ -260,9 +260,7 @@ public class Ads : MonoBehaviour
         Debug.Log("Rewarded Video Complete Called");
         RewardeAdRequest();
 
-        Scene currentActiveScene = SceneManager.GetActiveScene();
-        string sceneName = currentActiveScene.name;
-        if (sceneName.Equals("Main"))
+        if (SceneManager.GetActiveScene().name.Equals("Main"))
         {
             Camera.main.GetComponent<SIMainMenu>().InitlizedLevelButton();
             

@@ -137,8 +137,7 @@ public class SILevelManager : MonoBehaviour {
         mMovingBlock.transform.localPosition = Vector3.MoveTowards(mMovingBlock.transform.localPosition, mBlockTargetPosition, 5);
 		if(mMovingBlock.transform.localPosition == mBlockTargetPosition)
         {
-			bool goalBlock = IsOnGoalBlock(mMovingBlockModel.mXPos, mMovingBlockModel.mYPos);
-			if(goalBlock)
+			if(IsOnGoalBlock(mMovingBlockModel.mXPos, mMovingBlockModel.mYPos))
             {
 				SISoundmanager.instance.PlayPutEggInNestSound();
 				mMovingBlock.GetComponent<Image>().sprite = mSpriteAtlas.GetSprite("6");
@@ -344,8 +343,7 @@ public class SILevelManager : MonoBehaviour {
 				_block.name = mCurrentX + "," + mCurrentY;
 				_blockObj.mXPos = mCurrentX;
 				_blockObj.mYPos = mCurrentY;
-				bool goalBlock = IsOnGoalBlock(mCurrentX, mCurrentY);
-				if (goalBlock)
+				if (IsOnGoalBlock(mCurrentX, mCurrentY))
 				{
 					_block.GetComponent<Image>().sprite = mSpriteAtlas.GetSprite("6");
 				}
@@ -364,8 +362,7 @@ public class SILevelManager : MonoBehaviour {
 
 		mPlayerBlock.GetComponent<Animator>().enabled = false;
 
-		Sprite nameSprite = Resources.Load<Sprite>("player/" + sprite_name);
-		mPlayerBlock.GetComponent<Image>().sprite = nameSprite;
+		mPlayerBlock.GetComponent<Image>().sprite = Resources.Load<Sprite>("player/" + sprite_name);
 
 		UpdateMoveCount(-1);
 	}
