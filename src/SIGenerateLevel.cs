@@ -172,7 +172,7 @@ public class SIGenerateLevel : MonoBehaviour
         }
         else
         {
-            if (grid[x - 1, y] == 0 || grid[x - 1, y + 1] == 0 || grid[x, y + 1] == 0 || grid[x + 1, y + 1] == 0 || grid[x + 1, y] == 0 || grid[x + 1, y - 1] == 0 || grid[x, y - 1] == 0 || grid[x - 1, y - 1] == 0)
+            if (grid[x - 1, y] == (int)SIBlockType.SINothing || grid[x - 1, y + 1] == (int)SIBlockType.SINothing || grid[x, y + 1] == (int)SIBlockType.SINothing || grid[x + 1, y + 1] == (int)SIBlockType.SINothing || grid[x + 1, y] == (int)SIBlockType.SINothing || grid[x + 1, y - 1] == (int)SIBlockType.SINothing || grid[x, y - 1] == (int)SIBlockType.SINothing || grid[x - 1, y - 1] == (int)SIBlockType.SINothing)
             {
                 return true;
             }
@@ -193,23 +193,23 @@ public class SIGenerateLevel : MonoBehaviour
             {
                 int n = grid.GetLength(0);
                 int m = grid.GetLength(1);
-                if (x < n-1 && grid[x + 1, y] == 1 && ISBoundaryBrick(grid, x + 1, y) && y > 0 && grid[x, y - 1] == 1 && ISBoundaryBrick(grid, x, y - 1))
+                if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x + 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y - 1))
                 {
                     return "jungle_tileset_307";
                 }
-                else if(x > 0 && grid[x - 1, y] == 1 && ISBoundaryBrick(grid, x - 1, y) && y > 0 && grid[x, y - 1] == 1 && ISBoundaryBrick(grid, x, y - 1))
+                else if(x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x - 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y - 1))
                 {
                     return "jungle_tileset_309";
                 }
-                else if (x < n-1 && grid[x + 1, y] == 1 && ISBoundaryBrick(grid, x + 1, y) && y < m-1 && grid[x, y + 1] == 1 && ISBoundaryBrick(grid, x, y + 1))
+                else if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x + 1, y) && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y + 1))
                 {
                     return "jungle_tileset_381";
                 }
-                else if (x > 0 && grid[x - 1, y] == 1 && ISBoundaryBrick(grid, x - 1, y)  && y < m-1 && grid[x, y + 1] == 1 && ISBoundaryBrick(grid, x, y + 1))
+                else if (x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x - 1, y)  && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y + 1))
                 {
                     return "jungle_tileset_383";
                 }
-                else if (x < n-1 && grid[x + 1, y] == 1 && x > 0 && grid[x - 1, y] == 1)
+                else if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock)
                 {
                     return "jungle_tileset_308";
                 }
