@@ -79,7 +79,7 @@ public class Ads : MonoBehaviour
         // Called when the ad click caused the user to leave the application.
         _Rewarded_Ad.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
 
-        RewardeAdRequest();
+        RewardedAdRequest();
     }
 
     private void Initialize_SE_Interstitial()
@@ -96,7 +96,7 @@ public class Ads : MonoBehaviour
         Request_Interstitial_GP();
     }
 
-    public void RewardeAdRequest()
+    public void RewardedAdRequest()
     {
         if (ifTestAds)
         {
@@ -133,7 +133,7 @@ public class Ads : MonoBehaviour
         return false;
     }
 
-    public void Show_Rewarded_Vide0()
+    public void Show_Rewarded_Video()
     {
         _Rewarded_Ad.Show();
     }
@@ -251,18 +251,18 @@ public class Ads : MonoBehaviour
     public void HandleRewardBasedVideoClosed(object sender, System.EventArgs args)
     {
         print("HandleRewardBasedVideoClosed event received");
-        RewardeAdRequest();
+        RewardedAdRequest();
     }
 
     public void HandleRewardBasedVideoComplete(object sender, System.EventArgs args)
     {
         print("HandleRewardBasedVideoComplete event received");
         Debug.Log("Rewarded Video Complete Called");
-        RewardeAdRequest();
+        RewardedAdRequest();
 
         if (SceneManager.GetActiveScene().name.Equals("Main"))
         {
-            Camera.main.GetComponent<SIMainMenu>().InitlizedLevelButton();
+            Camera.main.GetComponent<SIMainMenu>().InitializeLevelButton();
             
         }
         else

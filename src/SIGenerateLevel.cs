@@ -6,14 +6,14 @@ using UnityEngine.UI;
 public class SIGenerateLevel : MonoBehaviour
 {
     private GameObject mBlockPrefab = null;
-    private GameObject mPLayerPrefab = null;
+    private GameObject mPlayerPrefab = null;
     private GameObject mBrickBlockPrefab = null;
     SpriteAtlas mSpriteAtlas = null;
 
     public void GenerateLevel(ref SILevelModel levelModel)
     {
         mBlockPrefab = Resources.Load("Prefab/block") as GameObject;
-        mPLayerPrefab = Resources.Load("Prefab/player_block") as GameObject;
+        mPlayerPrefab = Resources.Load("Prefab/player_block") as GameObject;
         mBrickBlockPrefab = Resources.Load("Prefab/brick_block") as GameObject;
         mSpriteAtlas = SILevelManager.Instance.mSpriteAtlas;
         GenerateGrid(ref levelModel);
@@ -32,7 +32,7 @@ public class SIGenerateLevel : MonoBehaviour
         var block = Instantiate(mBlockPrefab);
         if (blockModel.IsTypeOf(SIBlockType.SIPlayerBlock))
         {
-            block = Instantiate(mPLayerPrefab);
+            block = Instantiate(mPlayerPrefab);
         }
         block.name = blockModel.mXPos + "," + blockModel.mYPos;
         block.GetComponent<Image>().sprite = Resources.Load<Sprite>(GetBlockImagePath(blockModel.mBlockType));
@@ -56,13 +56,13 @@ public class SIGenerateLevel : MonoBehaviour
             var freeBlock = Instantiate(mBlockPrefab);
             freeBlock.name = blockModel.mXPos + "," + blockModel.mYPos;
             freeBlock.GetComponent<Image>().sprite = Resources.Load<Sprite>(GetBlockImagePath(SIBlockType.SIFreeBlock));
-            freeBlock.transform.localPosition = SILevelManager.Instance.GetPositionForCordinate(blockModel.mXPos, blockModel.mYPos);
+            freeBlock.transform.localPosition = SILevelManager.Instance.GetPositionForCoordinate(blockModel.mXPos, blockModel.mYPos);
             freeBlock.transform.localScale = Vector3.one;
             freeBlock.transform.SetAsFirstSibling();
         }
         
         block.transform.SetParent(transform);
-        block.transform.localPosition = SILevelManager.Instance.GetPositionForCordinate(blockModel.mXPos, blockModel.mYPos);
+        block.transform.localPosition = SILevelManager.Instance.GetPositionForCoordinate(blockModel.mXPos, blockModel.mYPos);
         block.transform.localScale = Vector3.one;
        
     }
@@ -109,12 +109,12 @@ public class SIGenerateLevel : MonoBehaviour
         var block = Instantiate(mBlockPrefab);
         if (type == SIBlockType.SIPlayerBlock)
         {
-            block = Instantiate(mPLayerPrefab);
+            block = Instantiate(mPlayerPrefab);
         }
         block.name = x + "," + y;
         block.GetComponent<Image>().sprite = mSpriteAtlas.GetSprite(GetSpriteName(grid,x, y, type));
         block.transform.SetParent(transform);
-        block.transform.localPosition = SILevelManager.Instance.GetPositionForCordinate(x, y);
+        block.transform.localPosition = SILevelManager.Instance.GetPositionForCoordinate(x, y);
         block.transform.localScale = Vector3.one;
         switch (type)
         {
@@ -157,11 +157,11 @@ public class SIGenerateLevel : MonoBehaviour
         block.name = "empty";
         block.GetComponent<Image>().sprite = mSpriteAtlas.GetSprite("jungle_tileset_284");
         block.transform.SetParent(transform);
-        block.transform.localPosition = SILevelManager.Instance.GetPositionForCordinate(x,y);
+        block.transform.localPosition = SILevelManager.Instance.GetPositionForCoordinate(x,y);
         block.transform.localScale = Vector3.one;        
     }
 
-    private bool ISBoundaryBrick(int[,] grid, int x, int y)
+    private bool IsBoundaryBrick(int[,] grid, int x, int y)
     {
         int n = grid.GetLength(0);
         int m = grid.GetLength(1);
@@ -189,23 +189,23 @@ public class SIGenerateLevel : MonoBehaviour
         }
         else if (type == SIBlockType.SIBrickBlock)
         {
-            if (ISBoundaryBrick(grid, x, y))
+            if (IsBoundaryBrick(grid, x, y))
             {
                 int n = grid.GetLength(0);
                 int m = grid.GetLength(1);
-                if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x + 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y - 1))
+                if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x + 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x, y - 1))
                 {
                     return "jungle_tileset_307";
                 }
-                else if(x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x - 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y - 1))
+                else if(x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x - 1, y) && y > 0 && grid[x, y - 1] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x, y - 1))
                 {
                     return "jungle_tileset_309";
                 }
-                else if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x + 1, y) && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y + 1))
+                else if (x < n-1 && grid[x + 1, y] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x + 1, y) && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x, y + 1))
                 {
                     return "jungle_tileset_381";
                 }
-                else if (x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x - 1, y)  && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && ISBoundaryBrick(grid, x, y + 1))
+                else if (x > 0 && grid[x - 1, y] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x - 1, y)  && y < m-1 && grid[x, y + 1] == (int)SIBlockType.SIBrickBlock && IsBoundaryBrick(grid, x, y + 1))
                 {
                     return "jungle_tileset_383";
                 }

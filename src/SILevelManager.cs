@@ -24,19 +24,19 @@ public class SILevelManager : MonoBehaviour {
 	public float mStartingX;
 	public float mStartingY;
 
-	bool mLevelComleted;
+	bool mLevelCompleted;
 	int mNoOfMoves;
 	int mBestMoves;
 
 	public SpriteAtlas mSpriteAtlas;
 	public ParticleSystem mParticle;
-	Vector3 mPLayerTargetPosition;
+	Vector3 mPlayerTargetPosition;
 	Vector3 mBlockTargetPosition;
 	GameObject mMovingBlock;
 	string mMovingBlockName;
 	SIBlock mMovingBlockModel;
 
-	Stack mPLayersMoves;
+	Stack mPlayersMoves;
 
 	int undoCount;
 
@@ -79,7 +79,7 @@ public class SILevelManager : MonoBehaviour {
     
 		mCanvas.transform.Find("level").GetComponent<Text>().text = "Level : " + mLevelModel.mLevel;
 
-		mPLayerTargetPosition = mPlayerBlock.transform.localPosition;
+		mPlayerTargetPosition = mPlayerBlock.transform.localPosition;
 
         mCanvas.transform.Find("tutorial").gameObject.SetActive(PlayerPrefs.GetInt("tutorial",0) == 0);
 
@@ -91,7 +91,7 @@ public class SILevelManager : MonoBehaviour {
 		ads_count = (ads_count+1)%2;
 		PlayerPrefs.SetInt("ads_count", ads_count);
 
-		mPLayersMoves = new Stack();
+		mPlayersMoves = new Stack();
 
 		mCanvas.transform.Find("controller").Find("undo").gameObject.SetActive(false);
 
@@ -126,7 +126,7 @@ public class SILevelManager : MonoBehaviour {
 			HomeBtnPressed();
         }
 		MoveBlock();
-		mPlayerBlock.transform.localPosition = Vector3.MoveTowards(mPlayerBlock.transform.localPosition, mPLayerTargetPosition, 5);
+		mPlayerBlock.transform.localPosition = Vector3.MoveTowards(mPlayerBlock.transform.localPosition, mPlayerTargetPosition, 5);
 	}
 
 	void MoveBlock()
@@ -162,7 +162,7 @@ public class SILevelManager : MonoBehaviour {
 		_levelObject.GenerateLevel(ref mLevelModel);
 		_level.transform.localScale = Vector3.one;
 
-		SclaeLevelGrid(_level);
+		ScaleLevelGrid(_level);
         _level.transform.SetAsFirstSibling();
     }
 
@@ -230,7 +230,7 @@ public class SILevelManager : MonoBehaviour {
 
 	void MovePlayer(int x, int y)
     {
-		if (mLevelComleted)
+		if (mLevelCompleted)
 			return;
 
 		int _nextX = mCurrentX + x;
@@ -248,11 +248,11 @@ public class SILevelManager : MonoBehaviour {
 			{
 				mMovingBlock.transform.localPosition = mBlockTargetPosition;
 				MoveBlock();
-				if (mLevelComleted)
+				if (mLevelCompleted)
 					return;
 			}
 
-			mPLayersMoves.Push(1);
+			mPlayersMoves.Push(1);
 
 			mMovingBlockName = _nextX + "," + _nextY;
 			mMovingBlock = GetBlockGameObject(mWoodBlocks, mMovingBlockName);
@@ -260,7 +260,7 @@ public class SILevelManager : MonoBehaviour {
 			if (mMovingBlock != null && mMovingBlockModel != null)
 			{
 				mMovingBlock.transform.SetAsLastSibling();
-				mBlockTargetPosition = GetPositionForCordinate(_nextX + x, _nextY + y);
+				mBlockTargetPosition = GetPositionForCoordinate(_nextX + x, _nextY + y);
 				mMovingBlock.name = (_nextX + x) + "," + (_nextY + y);
 				mMovingBlockModel.mXPos = _nextX + x;
 				mMovingBlockModel.mYPos = _nextY + y;
@@ -268,10 +268,10 @@ public class SILevelManager : MonoBehaviour {
 			}
 		} else
         {
-			mPLayersMoves.Push(0);
+			mPlayersMoves.Push(0);
 		}
 		string sprite_name = mPlayerBlock.GetComponent<Image>().sprite.name;
-		mPLayersMoves.Push(sprite_name);
+		mPlayersMoves.Push(sprite_name);
 
 		mPlayerBlock.GetComponent<Animator>().enabled = true;
 		mPlayerBlock.GetComponent<Animator>().SetInteger("x", x);
@@ -279,14 +279,14 @@ public class SILevelManager : MonoBehaviour {
 
 		mCurrentX = _nextX;
 		mCurrentY = _nextY;
-		mPLayerTargetPosition = GetPositionForCordinate(_nextX, _nextY);
+		mPlayerTargetPosition = GetPositionForCoordinate(_nextX, _nextY);
 
 		UpdateMoveCount(1);
 
 		SISoundmanager.instance.PlayFootStep();
 
-		mPLayersMoves.Push(x);
-		mPLayersMoves.Push(y);
+		mPlayersMoves.Push(x);
+		mPlayersMoves.Push(y);
 
 	}
 
@@ -294,7 +294,7 @@ public class SILevelManager : MonoBehaviour {
     {
 		mCanvas.transform.Find("undoMove_popuo").gameObject.SetActive(false);
 		if(Ads.instance.CheckRewardedVideoAvailability())
-			Ads.instance.Show_Rewarded_Vide0();
+			Ads.instance.Show_Rewarded_Video();
 	}
 
 	public void NoPlayAdsBtnPressed()
@@ -310,7 +310,7 @@ public class SILevelManager : MonoBehaviour {
 
 	public void UndoMove()
     {
-		if (mPLayersMoves.Count == 0)
+		if (mPlayersMoves.Count == 0)
 			return;
 
 		if(undoCount == 2)
@@ -321,10 +321,10 @@ public class SILevelManager : MonoBehaviour {
 
 		undoCount++;
 
-		int y = (int)mPLayersMoves.Pop();
-		int x = (int)mPLayersMoves.Pop();
-		string sprite_name = (string) mPLayersMoves.Pop();
-		int isWoodBlockMoved = (int)mPLayersMoves.Pop();
+		int y = (int)mPlayersMoves.Pop();
+		int x = (int)mPlayersMoves.Pop();
+		string sprite_name = (string) mPlayersMoves.Pop();
+		int isWoodBlockMoved = (int)mPlayersMoves.Pop();
 
 		int _nextX = mCurrentX + x;
 		int _nextY = mCurrentY + y;
@@ -339,7 +339,7 @@ public class SILevelManager : MonoBehaviour {
 				if (_block == mMovingBlock)
 					mMovingBlock = null;
 				_block.transform.SetAsLastSibling();
-				_block.transform.localPosition = GetPositionForCordinate(mCurrentX, mCurrentY);
+				_block.transform.localPosition = GetPositionForCoordinate(mCurrentX, mCurrentY);
 				_block.name = mCurrentX + "," + mCurrentY;
 				_blockObj.mXPos = mCurrentX;
 				_blockObj.mYPos = mCurrentY;
@@ -357,8 +357,8 @@ public class SILevelManager : MonoBehaviour {
 		mCurrentX = mCurrentX - x;
 		mCurrentY = mCurrentY - y;
 
-		mPLayerTargetPosition = GetPositionForCordinate(mCurrentX, mCurrentY);
-		mPlayerBlock.transform.localPosition = mPLayerTargetPosition;
+		mPlayerTargetPosition = GetPositionForCoordinate(mCurrentX, mCurrentY);
+		mPlayerBlock.transform.localPosition = mPlayerTargetPosition;
 
 		mPlayerBlock.GetComponent<Animator>().enabled = false;
 
@@ -419,7 +419,7 @@ public class SILevelManager : MonoBehaviour {
 
 		SISoundmanager.instance.PlayLevelCompletedSound();
 
-		mLevelComleted = true;
+		mLevelCompleted = true;
 		// Save Best Score if applicable.
 		if (mBestMoves == -1 || mNoOfMoves < mBestMoves)
         {
@@ -458,12 +458,12 @@ public class SILevelManager : MonoBehaviour {
 		}
 	}
 
-	public Vector3 GetPositionForCordinate(int x, int y)
+	public Vector3 GetPositionForCoordinate(int x, int y)
     {
 		return new Vector3(mStartingX + x * 64 + 32, mStartingY + y * 64 + 32);
 	}
 
-	public void SclaeLevelGrid(GameObject level)
+	public void ScaleLevelGrid(GameObject level)
     {
 		float safeCanvasWidth = 1080;
 		float safeCanvasHeight = 1080;

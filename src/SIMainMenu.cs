@@ -20,7 +20,7 @@ public class SIMainMenu : MonoBehaviour {
 
 	void Start () {
 		StartCoroutine(CheckRewardedVideoAvailability());
-		InitlizedWorldButton();
+		InitializeWorldButton();
 		if(SIGameManager.Instance.mLevelStarted != 0)
         {
 			int worldIndex = (SIGameManager.Instance.mLevelStarted - 1) / 10;
@@ -45,7 +45,7 @@ public class SIMainMenu : MonoBehaviour {
 		}
 	}
 
-	void InitlizedWorldButton()
+	void InitializeWorldButton()
     {
 		// 0 -> locked
 		// 1 -> Un-locked
@@ -92,15 +92,15 @@ public class SIMainMenu : MonoBehaviour {
 		if(world > 1 && _w_val == 0)
         {
 			Ads _ads = GameObject.Find("Ads").GetComponent<Ads>();
-			_ads.Show_Rewarded_Vide0();
+			_ads.Show_Rewarded_Video();
 		} else
         {
-			InitlizedLevelButton();
+			InitializeLevelButton();
 		}
 
 	}
 
-	public void InitlizedLevelButton()
+	public void InitializeLevelButton()
     {
 		string _w = "w" + mCurrentWorld.ToString();
 		PlayerPrefs.SetInt(_w, 1);
@@ -114,7 +114,7 @@ public class SIMainMenu : MonoBehaviour {
 		for (int i = 1; i <= 10; i++)
         {
 			int level = (mCurrentWorld - 1)*10 + i;
-			AssignButtonListerner(_level_menu, i, level);
+			AssignButtonListener(_level_menu, i, level);
 		}
 
 		_level_menu.gameObject.SetActive(true);
@@ -122,7 +122,7 @@ public class SIMainMenu : MonoBehaviour {
 		_canvas.transform.Find("title").gameObject.SetActive(false);
 	}
 
-	void AssignButtonListerner(Transform levelMenu, int index, int level)
+	void AssignButtonListener(Transform levelMenu, int index, int level)
     {
 		levelMenu.Find("Level" + index.ToString()).GetComponent<Button>().onClick.RemoveAllListeners();
 

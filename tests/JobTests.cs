@@ -269,9 +269,9 @@ public class JobTests
         Ads.instance.Request_Interstitial_GP();
         Ads.instance.ShowInterstitial_GP();
         Assert.Equal(1, Count("HandleOn_GP_InterstitialClosed event received"));
-        Ads.instance.RewardeAdRequest();
+        Ads.instance.RewardedAdRequest();
         Assert.True(Ads.instance.CheckRewardedVideoAvailability());
-        Ads.instance.Show_Rewarded_Vide0();
+        Ads.instance.Show_Rewarded_Video();
         Assert.Equal(1, Count("HandleRewardBasedVideoRewarded event received for 1 reward"));
         Assert.Equal(1, Count("Rewarded Video Complete Called"));
         Assert.True(Ads.instance.CheckRewardedVideoAvailability());
