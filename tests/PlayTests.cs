@@ -7,12 +7,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of ../shared/JOBS.md, played through example/'s scenes as a player would.
-public class JobTests
+// What a player does, played through example/'s scenes.
+public class PlayTests
 {
     StringWriter mOutput = new StringWriter();
 
-    public JobTests()
+    public PlayTests()
     {
         Console.SetOut(mOutput);
         Host.Start();
